@@ -251,7 +251,6 @@ public class Terminal
 
     public sealed class ConsoleEventArgs
     {
-        public string[] Args;
         public Terminal Context;
     }
 
@@ -273,7 +272,7 @@ public class Terminal
         string[] words = text.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0) return;
         if (commands.TryGetValue(words[0].ToLowerInvariant(), out ConsoleCommand command))
-            command.m_action(new ConsoleEventArgs { Args = words, Context = this });
+            command.m_action(new ConsoleEventArgs { Context = this });
         else
             AddString("Unknown command: " + words[0]);
     }
