@@ -30,6 +30,7 @@ namespace Husbandry
             if (!HusbandryConfig.Enabled.Value)
             {
                 Log.Info("Husbandry is switched off in config and is doing nothing.");
+                enabled = false;   // no Update either, so neither clock runs
                 return;
             }
             _harmony = new Harmony("brasarex.husbandry");
@@ -39,8 +40,9 @@ namespace Husbandry
 
         private void Update()
         {
-            // _started is never cleared, so the host check runs only once per process, on the
-            // first frame a ZNet exists.
+            // _started is cleared while there is no world, so the host check runs again on the
+            // first frame of each world a ZNet exists for.
+            if (ZNet.instance == null) _started = false;
             if (!_started)
             {
                 ZNet net = ZNet.instance;
@@ -49,9 +51,12 @@ namespace Husbandry
                 if (Steward.ShouldRun(net.IsServer(), HusbandryConfig.OfflineUpkeep.Value))
                     Steward.Begin();
                 else
+                {
+                    Steward.End();
                     Log.Info("Husbandry: this machine does not hold the world, so the offline upkeep is not running here. The throttle still is.");
+                }
             }
-            // Both clocks run every frame. Steward.Tick returns at once unless Begin was called,
+            // Both clocks run every frame. Steward.Tick returns at once unless this world began it,
             // and Shoving.Tick runs whether or not the upkeep does.
             Steward.Tick();
             Shoving.Tick(Time.time);

@@ -27,8 +27,8 @@ namespace Husbandry.Offline
         private static readonly Kinds Species = new Kinds();
         private static readonly Courtship Courting = new Courtship();
         /// <summary>
-        /// Settled is the last complete sweep only. It stays empty until the first wrap, so until
-        /// then every partner count is 0 and no unattended tame conceives.
+        /// Settled is the last complete sweep only. It stays empty until the first wrap in each world, so
+        /// until then every partner count is 0 and no unattended tame conceives.
         /// </summary>
         private static readonly Census Settled = new Census();
         /// <summary>
@@ -79,13 +79,20 @@ namespace Husbandry.Offline
         /// <summary>The whole gate on this entry point, so a test can prove no world is walked off the host's.</summary>
         internal static bool ShouldRun(bool isServer, bool enabled) => isServer && enabled;
 
-        /// <summary>Called once from the plugin when there is a world to be walking in.</summary>
+        /// <summary>Called from the plugin at the start of each world there is to be walking in.</summary>
         internal static void Begin()
         {
-            // Running is never set back to false outside ResetForTests.
+            // Set back to false by End, at the start of a world this machine is not to walk.
             Running = true;
+            // A sweep of the world before this one says nothing of this one, so the walk starts over.
+            _cursor = default(Pasture.Cursor);
+            Settled.Clear();
+            Building.Clear();
             Log.Info("Husbandry is looking after unattended tames on this machine.");
         }
+
+        /// <summary>Called from the plugin at the start of each world there is not to be walking in.</summary>
+        internal static void End() => Running = false;
 
         /// <summary>Called every frame, but only deals once per interval.</summary>
         internal static void Tick()

@@ -18,6 +18,7 @@ while ((line = Console.ReadLine()) != null)
     switch (words[0])
     {
         case "client": world.JoinAsClient(); break;
+        case "leave": world.Leave(); break;
         case "peer": world.Connect(long.Parse(words[1])); break;
         case "spawn":
             string Option(string name) => words.Skip(4).FirstOrDefault(w => w.StartsWith(name + "="))?.Substring(name.Length + 1);

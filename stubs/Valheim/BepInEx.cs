@@ -46,7 +46,7 @@ namespace BepInEx
 
 namespace BepInEx.Bootstrap
 {
-    /// <summary>Loads each [BepInPlugin] class of an assembly onto a GameObject and runs its Update and OnDestroy.</summary>
+    /// <summary>Loads each [BepInPlugin] class of an assembly onto a GameObject and runs its Update, while enabled, and OnDestroy.</summary>
     public static class Chainloader
     {
         private static readonly List<BaseUnityPlugin> Plugins = new List<BaseUnityPlugin>();
@@ -57,7 +57,7 @@ namespace BepInEx.Bootstrap
                 Plugins.Add((BaseUnityPlugin)new GameObject(type.Name).AddComponent(type));
         }
 
-        public static void Update() => Plugins.ForEach(one => Call(one, "Update"));
+        public static void Update() => Plugins.Where(one => one.enabled).ToList().ForEach(one => Call(one, "Update"));
 
         public static void Close()
         {

@@ -50,6 +50,8 @@ namespace UnityEngine
 
     public class MonoBehaviour : Component
     {
+        /// <summary>A disabled behaviour gets no Update.</summary>
+        public bool enabled { get; set; } = true;
     }
 
     public sealed class Transform

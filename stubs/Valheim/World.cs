@@ -77,6 +77,18 @@ namespace Stubs
         /// <summary>This machine joins a world it does not hold; given before the first frame.</summary>
         public void JoinAsClient() => ZNet.instance.m_isServer = false;
 
+        /// <summary>Back to the main menu for a frame, then into a new world held by this machine; the plugin stays loaded.</summary>
+        public void Leave()
+        {
+            ZNet.instance = null;
+            ZDOMan.instance = null;
+            _creatures.Clear();
+            Character.s_characters.RemoveAll(one => one != _player);
+            Wait(Frame);
+            ZNet.instance = new ZNet();
+            ZDOMan.instance = new ZDOMan();
+        }
+
         public void Connect(long uid) => ZNet.instance.m_peers.Add(new ZNetPeer { m_uid = uid });
 
         /// <summary>A live creature is owned by this machine; an unloaded one by nobody unless an owner is given.</summary>

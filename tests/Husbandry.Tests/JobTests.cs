@@ -14,15 +14,22 @@ namespace Husbandry.Tests
     public class JobTests
     {
         [Fact]
-        public void Start_WritesTheConfigFile_AndSwitchedOffInstallsNoPatch()
+        public void Start_WritesTheConfigFile_AndSwitchedOffInstallsNoPatchAndRunsNoClock()
         {
             using (Play.Open())
             {
                 Assert.Contains("Enabled = True", File.ReadAllText(Play.ConfigPath));
                 Assert.True(Harmony.HasAnyPatches("brasarex.husbandry"));
             }
-            using (Play.Open("[General]\nEnabled = false\n"))
+            using (World off = Play.Open("[General]\nEnabled = false\n"))
+            {
                 Assert.False(Harmony.HasAnyPatches("brasarex.husbandry"));
+                Creature near = off.Spawn("Boar", 5f, 5f, tamed: true);
+                Creature hurt = off.Spawn("Boar", 500f, 500f, tamed: true, health: 5f);
+                off.Wait(3f);
+                Assert.True(off.Blocks(near));
+                Assert.Equal(5f, Play.Health(hurt));
+            }
         }
 
         [Fact]
@@ -116,7 +123,7 @@ namespace Husbandry.Tests
         }
 
         [Fact]
-        public void OfflineBreeding_AFedPairCourtsThenConceives_AHungryPairDoesNot()
+        public void OfflineBreeding_AFedPairCourtsThenConceives_AHungryPairDoesNot_NorALoneOneInTheNextWorld()
         {
             using World world = Play.Open();
             Creature[] fed = { world.Spawn("Boar", 500f, 500f, tamed: true, fed: true), world.Spawn("Boar", 501f, 500f, tamed: true, fed: true) };
@@ -126,10 +133,15 @@ namespace Husbandry.Tests
             world.Wait(20f);
             Assert.All(fed, one => Assert.True(Play.Pregnant(one)));
             Assert.All(hungry, one => Assert.True(Play.Love(one) == 0 && !Play.Pregnant(one)));
+
+            world.Leave();
+            Creature alone = world.Spawn("Boar", 500f, 500f, tamed: true, fed: true);
+            world.Wait(3f);
+            Assert.Equal(0, Play.Love(alone));
         }
 
         [Fact]
-        public void HostCheck_OnAClientTheUpkeepDoesNotRun()
+        public void HostCheck_OnAClientTheUpkeepDoesNotRun_AndEachNewWorldIsCheckedAgain()
         {
             using World world = Play.Open();
             world.JoinAsClient();
@@ -137,6 +149,17 @@ namespace Husbandry.Tests
             world.Wait(3f);
             Assert.False(Steward.Running);
             Assert.Equal(5f, Play.Health(hurt));
+
+            world.Leave();
+            Creature hosted = world.Spawn("Boar", 500f, 500f, tamed: true, health: 5f);
+            world.Wait(3f);
+            Assert.True(Play.Health(hosted) > 5f);
+
+            world.Leave();
+            world.JoinAsClient();
+            Creature joined = world.Spawn("Boar", 500f, 500f, tamed: true, health: 5f);
+            world.Wait(3f);
+            Assert.Equal(5f, Play.Health(joined));
         }
     }
 }
