@@ -57,7 +57,7 @@ namespace BepInEx.Bootstrap
                 Plugins.Add((BaseUnityPlugin)new GameObject(type.Name).AddComponent(type));
         }
 
-        public static void Update() => Plugins.Where(one => one.enabled).ToList().ForEach(one => Call(one, "Update"));
+        public static void Update() => Plugins.ForEach(one => { if (one.enabled) Call(one, "Update"); });
 
         public static void Close()
         {
