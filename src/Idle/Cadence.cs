@@ -31,7 +31,7 @@ namespace Husbandry.Idle
         /// <paramref name="havePlayer"/> is false when there is no player at all - the answer is then
         /// -1, which <see cref="Every"/> treats as think every time.
         /// </summary>
-        internal static float FromCamera(Vector3 where, bool havePlayer, Vector3 player)
+        internal static float FromPlayer(Vector3 where, bool havePlayer, Vector3 player)
         {
             // -1 is the mark Every turns into 1.
             if (!havePlayer) return -1f;

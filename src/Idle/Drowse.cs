@@ -81,7 +81,7 @@ namespace Husbandry.Idle
             Player him = Player.m_localPlayer;
             // A machine with no local player, such as a dedicated server, measures -1.
             if (him == null) return -1f;
-            return Cadence.FromCamera(ai.transform.position, true, him.transform.position);
+            return Cadence.FromPlayer(ai.transform.position, true, him.transform.position);
         }
 
         /// <summary>Per-animal bookkeeping, kept in a table rather than on the instance.</summary>

@@ -46,7 +46,7 @@ namespace Husbandry.Tests
             Assert.Equal(3, Cadence.Every(60f, 20f, 60f, 3, 10));
             Assert.Equal(10, Cadence.Every(61f, 20f, 60f, 3, 10));
             Assert.Equal(1, Cadence.Every(61f, 20f, 60f, 3, 0));
-            Assert.Equal(1, Cadence.Every(Cadence.FromCamera(new Vector3(90f, 0f, 0f), false, default(Vector3)), 20f, 60f, 3, 10));
+            Assert.Equal(1, Cadence.Every(Cadence.FromPlayer(new Vector3(90f, 0f, 0f), false, default(Vector3)), 20f, 60f, 3, 10));
             Assert.Equal(1, Cadence.Every(float.NaN, 20f, 60f, 3, 10));
         }
 
