@@ -23,7 +23,7 @@ namespace Husbandry.Commands
             lines.Add("--- husbandry (here) ---");
             lines.Add("  idle       " + Drowse.Skipped + " skipped, " + Drowse.Thought + " thought, " + Drowse.Dozing + " dozing check(s)");
             lines.Add("  breeding   " + BreedPatch.Skipped + " refused at the cap");
-            lines.Add("  shoving    " + (ShoveePatch.Armed ? "armed" : "not armed yet"));
+            lines.Add("  shoving    " + (ShovingPatch.Armed ? "armed" : "not armed yet"));
             return lines;
         }
     }

@@ -23,7 +23,7 @@ namespace Husbandry.Tests
             Steward.ResetForTests();
             Drowse.ResetForTests();
             BreedPatch.ResetForTests();
-            ShoveePatch.ResetForTests();
+            ShovingPatch.ResetForTests();
             return new World(typeof(Plugin).Assembly);
         }
 

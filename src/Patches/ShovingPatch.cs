@@ -17,7 +17,7 @@ namespace Husbandry.Patches
     /// installed at all.</para>
     /// </summary>
     [HarmonyPatch(typeof(Tameable), "Interact")]
-    internal static class ShoveePatch
+    internal static class ShovingPatch
     {
         /// <summary>Only installed while the mod is on.</summary>
         private static bool Prepare() => HusbandryConfig.Enabled == null || HusbandryConfig.Enabled.Value;
