@@ -1,3 +1,5 @@
+using System;
+
 namespace Husbandry.Offline
 {
     /// <summary>
@@ -6,8 +8,8 @@ namespace Husbandry.Offline
     /// </summary>
     internal static class Clocks
     {
-        /// <summary>Ticks per second, written out once.</summary>
-        internal const long PerSecond = 10000000L;
+        /// <summary>Ticks per second, the unit of the game clock and of its stamps.</summary>
+        internal const long PerSecond = TimeSpan.TicksPerSecond;
 
         /// <summary>Seconds between two ticks, given earlier-first as on a stamp and a clock.</summary>
         internal static double Between(long then, long now) => (now - then) / (double)PerSecond;
