@@ -1,7 +1,6 @@
 using System.Runtime.CompilerServices;
 using Husbandry.Config;
 using Husbandry.Herd;
-using UnityEngine;
 namespace Husbandry.Idle
 {
     /// <summary>

@@ -1,4 +1,3 @@
-using Husbandry.Util;
 namespace Husbandry.Offline
 {
     /// <summary>

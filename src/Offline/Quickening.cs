@@ -1,5 +1,3 @@
-using Husbandry.Herd;
-
 namespace Husbandry.Offline
 {
     /// <summary>

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Husbandry.Config;
 using Husbandry.Herd;
 using Husbandry.Util;
-using HarmonyLib;
 using UnityEngine;
 
 namespace Husbandry.Offline
@@ -175,10 +174,9 @@ namespace Husbandry.Offline
             // have been taken to the end.
             bool looped = zdoMan.GetAllZDOsWithPrefabIterative(prefab, Batch, ref index);
 
-            Kinds.Kind kind;
             // Every name in _tameables came from the same prefab list with the same Tameable
             // filter as Species, so the lookup finds it.
-            Species.Find(prefab.GetStableHashCode(), out kind);
+            Species.Find(prefab.GetStableHashCode(), out Kinds.Kind kind);
 
             // Every tamed ZDO in the batch is counted into Building, whether or not its owner is
             // present.

@@ -1,8 +1,6 @@
 using Husbandry.Config;
 using Husbandry.Herd;
-using Husbandry.Idle;
 using Husbandry.Offline;
-using Husbandry.Util;
 using HarmonyLib;
 using UnityEngine;
 

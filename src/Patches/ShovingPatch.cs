@@ -1,8 +1,6 @@
 using Husbandry.Config;
 using Husbandry.Herd;
-using Husbandry.Idle;
 using HarmonyLib;
-using UnityEngine;
 
 namespace Husbandry.Patches
 {
